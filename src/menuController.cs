@@ -58,8 +58,6 @@ public class menuController : MonoBehaviour
 
     void Start()
     {
-        // The points balance is overwritten at every menu start.
-        PlayerPrefs.SetInt("POINTS", 99999999);
         Core.InitializeAds();
         GenerateLevelsAvailable();
         LoadPlayerMat();
