@@ -180,8 +180,11 @@ public class repairerController : MonoBehaviour
             }
         }
     
-        // Rotates 1..4 and recurses. If no neighbour exists at all, this recursion never ends and
-        // overflows the stack.
+        // With no neighbour at all the bot stays where it is; otherwise the search rotates 1..4
+        // and recurses until it reaches a direction that has one.
+        if (!posLeft.HasValue && !posTop.HasValue && !posRight.HasValue && !posBottom.HasValue)
+            return;
+
         searchPos++;
         if (searchPos > 4)
         {
