@@ -20,10 +20,16 @@ public class tileController : MonoBehaviour
         get { return myQuality + 1 < pointsValue; }
     }
 
-    void Start()
+    // Hidden from the moment it is made, so neither the template floorEngine copies nor a new tile
+    // can be touched before it appears.
+    void Awake()
     {
         GetComponent<Renderer>().enabled = false;
         GetComponent<Collider>().enabled = false;
+    }
+
+    void Start()
+    {
         Invoke("Appear", Random.Range(spawnTimeFrom, spawnTimeTo));
     }
 
