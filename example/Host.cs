@@ -115,7 +115,7 @@ namespace Example
             foreach (GameObject g in visible)
             {
                 Text text = g.GetComponent<Text>();
-                if (text != null && text.enabled && text.text != "")
+                if (text != null && text.enabled && text.text != "" && Alpha(g.transform) > 0)
                     s.AppendLine("  " + g.name + ": " + text.text);
                 Image image = g.GetComponent<Image>();
                 if (image != null && fillNames.Contains(g.name))
@@ -135,6 +135,13 @@ namespace Example
             if (EngineHost.sceneName == "main")
                 s.AppendLine(MainState());
             return s.ToString().TrimEnd();
+        }
+
+        // A text under a faded-out CanvasGroup is not visible.
+        static float Alpha(Transform t)
+        {
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            return (group == null ? 1 : group.alpha) * (t.parent == null ? 1 : Alpha(t.parent));
         }
 
         static string MainState()
