@@ -143,9 +143,9 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J18_RepairBotHealsAWornTileAndDiesWhenThePlayerTouchesIt()
+    public void J18_RepairBotHealsAWornTileAndDiesWhenThePlayerOrABlastTouchesIt()
     {
-        Play(6);
+        Play(6, ("SKILL4", 1));
         tileController tile = Tile(3, 3).GetComponent<tileController>();
         tile.TileTouched();
         Assert.True(tile.needHeal);
@@ -155,8 +155,14 @@ public class GameTests : GameTest
         Run("wait 1.7");
         Assert.Equal(1, tile.myQuality);
         GameObject second = Object.Instantiate(bot, Player.transform.position, Quaternion.identity);
-        Run("wait 1.6");
+        Run("wait 0.1");
+        Assert.False(second.GetComponent<SphereCollider>().enabled);
+        GameObject third = Object.Instantiate(bot, new Vector3(2, -0.24f, 2), Quaternion.identity);
+        Run("wait 0.1");
+        Assert.True(third.GetComponent<SphereCollider>().enabled);
+        Run("press skill4", "wait 1.6");
         Assert.True(second == null);
+        Assert.True(third == null);
     }
 
     string Complete()
