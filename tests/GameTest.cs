@@ -62,6 +62,13 @@ public abstract class GameTest : IDisposable
     protected static interfaceController Ui { get { return Find<interfaceController>("interfaceController"); } }
     protected static GameObject Tile(int x, int z) { return Floor.allTiles.First(t => t.transform.position.x == x && t.transform.position.z == z); }
 
+    /// <summary>Drops a fire bomb on the cell beside the cube: the one under it broke when the level started.</summary>
+    protected static void Bomb()
+    {
+        GameObject bomb = Find<gameController>("gameController").enemies[1].GetComponent<fireController>().bomb;
+        UnityEngine.Object.Instantiate(bomb, Player.transform.position + new Vector3(0, 0, 1), Quaternion.identity);
+    }
+
     /// <summary>Rolls the cube one cell: X along +z/-z, Y along -x/+x, as the joystick does.</summary>
     protected string Roll(int x, int y) { return Run("stick " + x + " " + y, "wait 0.3", "stick 0 0", "wait 0.4"); }
 }

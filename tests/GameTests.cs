@@ -104,13 +104,6 @@ public class GameTests : GameTest
         Assert.DoesNotContain("timer fill", screen);
     }
 
-    void Bomb()
-    {
-        GameObject bomb = Find<gameController>("gameController").enemies[1].GetComponent<fireController>().bomb;
-        // On the next cell: the one under the cube broke when the level started.
-        Object.Instantiate(bomb, Player.transform.position + new Vector3(0, 0, 1), Quaternion.identity);
-    }
-
     [Fact]
     public void J16_AHazardKillsTheCubeAndTheDeadPanelOffersARetry()
     {

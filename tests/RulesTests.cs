@@ -50,8 +50,7 @@ public class RulesTests : GameTest
 
     void Die()
     {
-        GameObject bomb = Find<gameController>("gameController").enemies[1].GetComponent<fireController>().bomb;
-        UnityEngine.Object.Instantiate(bomb, Player.transform.position + new Vector3(0, 0, 1), Quaternion.identity);
+        Bomb();
         Run("wait 5.3");
     }
 
