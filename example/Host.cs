@@ -152,7 +152,7 @@ namespace Example
             backgroundController sky = UnityEngine.Object.FindObjectsOfType(typeof(backgroundController)).Cast<backgroundController>().First();
             return string.Format(CultureInfo.InvariantCulture, "cube at {0},{1}{2}{3}\nsky {4} / {5}\ncamera fov {6:0.0}\nenemies {7}",
                 Math.Round(p.x), Math.Round(p.z), pc.isDead ? " dead" : "", pc.isImmune ? " shielded" : "",
-                sky.colorUp, sky.colorDown, Camera.main.fieldOfView, GameObject.FindGameObjectsWithTag("enemy").Length);
+                sky.GetComponent<Renderer>().sharedMaterial.GetColor("_ColorTop"), sky.GetComponent<Renderer>().sharedMaterial.GetColor("_ColorBottom"), Camera.main.fieldOfView, GameObject.FindGameObjectsWithTag("enemy").Length);
         }
     }
 }

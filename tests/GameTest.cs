@@ -19,7 +19,6 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         PlayerPrefs.FilePath = prefsFile;
-        PlayerPrefs.DeleteAll();
         UnityEngine.Random.InitState(7);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
     }

@@ -69,7 +69,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
 
     public class BoxCollider : Collider
@@ -85,53 +84,42 @@ namespace UnityEngine
     public class Collision
     {
         public GameObject gameObject { get; internal set; }
-        public Collider collider { get; internal set; }
-        public Transform transform { get { return gameObject.transform; } }
     }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity;
         public bool useGravity = true;
-        public bool isKinematic;
-        public float mass = 1;
         public RigidbodyConstraints constraints;
 
         public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            if (mode == ForceMode.Impulse) velocity += force / mass;
-            else if (mode == ForceMode.VelocityChange) velocity += force;
-            else velocity += force / (mode == ForceMode.Force ? mass : 1) * Time.deltaTime;
+            // The mass is 1.
+            velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force : force * Time.deltaTime;
         }
 
-        internal bool Moves { get { return !isKinematic && (constraints & RigidbodyConstraints.FreezePosition) != RigidbodyConstraints.FreezePosition; } }
+        internal bool Moves { get { return (constraints & RigidbodyConstraints.FreezePosition) != RigidbodyConstraints.FreezePosition; } }
     }
 
     public class ConstantForce : Behaviour
     {
-        public Vector3 force;
         public Vector3 torque;
     }
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public bool mute;
         public float volume = 1;
         public bool playOnAwake = true;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
         public void PlayOneShot(AudioClip clip) { }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; } = true;
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
     }
 
     public class Camera : Behaviour
@@ -206,7 +194,7 @@ namespace UnityEngine
                 foreach (Component c in g.components)
                 {
                     Collider col = c as Collider;
-                    if (col != null && col.enabled && !col.isTrigger && !col.destroyed) list.Add(ShapeOf(col));
+                    if (col != null && col.enabled && !col.destroyed) list.Add(ShapeOf(col));
                 }
             }
             return list;
@@ -285,7 +273,7 @@ namespace UnityEngine
         static void Notify(Collider self, Collider other)
         {
             if (self.destroyed || other.destroyed) return;
-            Collision collision = new Collision { gameObject = other.gameObject, collider = other };
+            Collision collision = new Collision { gameObject = other.gameObject };
             foreach (MonoBehaviour b in self.gameObject.GetComponents<MonoBehaviour>())
                 if (b.enabled && b.gameObject.activeInHierarchy) EngineHost.Send(b, "OnCollisionEnter", collision);
         }

@@ -111,7 +111,6 @@ namespace UnityEngine
 
         public static string GetString(string key) { return Get(key) ?? ""; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteAll() { Values.Clear(); dirty = true; Save(); }
 
         public static void Save()
         {

@@ -27,11 +27,6 @@ namespace UnityEngine
         public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && IsNull(this); }
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Copier.Copy(original, null, null);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return Copier.Copy(original, position, rotation);
@@ -162,7 +157,6 @@ namespace UnityEngine
         internal GameObject owner;
         public GameObject gameObject { get { return owner; } internal set { owner = value; } }
         public Transform transform { get { return owner.transform; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
     }
@@ -192,7 +186,6 @@ namespace UnityEngine
         }
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-        public Quaternion localRotation { get { return localRot; } set { localRot = value.Normalized(); } }
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
         public Vector3 lossyScale { get { return parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl); } }
 
@@ -230,7 +223,7 @@ namespace UnityEngine
             return t;
         }
 
-        public void Rotate(float x, float y, float z) { localRotation = localRot * Quaternion.Euler(x, y, z); }
+        public void Rotate(float x, float y, float z) { localRot = (localRot * Quaternion.Euler(x, y, z)).Normalized(); }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -248,7 +241,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled = true;
-        public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
     }
 
     public class Coroutine
@@ -260,9 +252,7 @@ namespace UnityEngine
         internal bool done;
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
@@ -288,8 +278,6 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 
-        public void StopAllCoroutines() { foreach (Coroutine c in EngineHost.coroutines.Where(c => c.owner == this)) c.done = true; }
-
         /// <summary>Invoke and InvokeRepeating run on scaled time and go on while the object is inactive.</summary>
         public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1); }
 
@@ -301,12 +289,7 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
 
         public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.owner == this); }
-
-        public bool IsInvoking(string methodName) { return EngineHost.invokes.Exists(i => i.owner == this && i.method == methodName); }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 
     /// <summary>Instantiate: a deep copy of the object, its children and components.</summary>
     static class Copier
@@ -355,9 +338,9 @@ namespace UnityEngine
             bool engineType = type.Assembly == typeof(Object).Assembly;
             for (Type t = type; t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    // The game's own scripts copy what the engine would serialize: public fields and
-                    // [SerializeField] ones. Private fields keep the values their initializers give.
-                    if (engineType || f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+                    // The game's own scripts copy what the engine would serialize, their public fields;
+                    // private fields keep the values their initializers give.
+                    if (engineType || f.IsPublic)
                         if (!f.IsDefined(typeof(NonSerializedAttribute), false)) list.Add(f);
             fields = list.ToArray();
             fieldCache[type] = fields;
