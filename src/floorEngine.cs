@@ -117,9 +117,7 @@ public class floorEngine : MonoBehaviour {
 				zTo = zFrom + height
 			});
 		}
-		if (PlayerPrefs.GetInt ("LVL") == 2) {
-			forceRepairer = true;
-		}
+		forceRepairer = PlayerPrefs.GetInt ("LVL") == 2;
 		for (int zPos = 0; zPos < cubesHeight; zPos++) {
 			for (int xPos = 0; xPos < cubesWidth; xPos++) {
 				if (!holes.Exists (hl => xPos >= hl.xFrom && xPos <= hl.xTo && zPos >= hl.zFrom && zPos <= hl.zTo)) {
@@ -132,8 +130,7 @@ public class floorEngine : MonoBehaviour {
 						macroTeleport = (teleportChance * 10f) >= Random.Range (0, 1000);
 					}
 					// When forceRepairer is set, exactly one repairer is placed on the far corner
-					// cell instead of random ones, provided that cell is not in a hole. The flag
-					// is never reset here, so it stays set for later maps built by this object.
+					// cell instead of random ones, provided that cell is not in a hole.
 					if (forceRepairer) {
 						if (zPos == cubesHeight - 1 && xPos == cubesWidth - 1) {
 							Instantiate (repairer, new Vector3 (newPos.x, newPos.y + (repairer.transform.localScale.y / 2f), newPos.z), repairer.transform.rotation);

@@ -372,10 +372,7 @@ public class gameController : MonoBehaviour
 
         }
 
-        if (PlayerPrefs.GetInt("LVL")==2)
-        {
-            forceSmasher = true;
-        }
+        forceSmasher = PlayerPrefs.GetInt("LVL") == 2;
 
         if (forceSmasher)
         {

@@ -40,12 +40,18 @@ public class RulesTests : GameTest
     }
 
     [Fact]
-    public void LevelTwoHasNoHolesAForcedSmasherAndARepairBotInTheFarCorner()
+    public void LevelTwoAloneHasNoHolesAForcedSmasherAndARepairBotInTheFarCorner()
     {
         Play(2);
         Assert.Equal(36, Floor.tilesTotal);
         Assert.Contains(GameObject.FindGameObjectsWithTag("enemy"), e => e.name == "smasher(Clone)");
         Assert.Contains(GameObject.FindGameObjectsWithTag("enemy"), e => e.name == "repairer(Clone)");
+
+        // The next level places repair bots by chance again, not one in the corner.
+        Floor.tilesLeft = 0;
+        Floor.repairerChance = 100;
+        Run("wait 0.5", "press next", "wait 8");
+        Assert.True(GameObject.FindGameObjectsWithTag("enemy").Count(e => e.name == "repairer(Clone)") > 1);
     }
 
     void Die()
