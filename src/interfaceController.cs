@@ -478,11 +478,12 @@ public class interfaceController : MonoBehaviour
 
         if (type == "Sound_SFX")
         {
-            // The SFX toggle mutes every AudioSource in the scene, the music source included. It
-            // also leaves the music source muted even when music is turned on.
+            // The SFX toggle mutes every AudioSource in the scene but the music's, which keeps its
+            // own toggle.
             AudioSource[] allSounds = (AudioSource[])FindObjectsOfType(typeof(AudioSource));
             foreach (AudioSource audioSource in allSounds)
-                audioSource.mute = PlayerPrefs.GetInt("Sound_SFX") == 0 ? true : false;
+                if (audioSource.gameObject.tag != "Sound_Music")
+                    audioSource.mute = PlayerPrefs.GetInt("Sound_SFX") == 0 ? true : false;
         }
     }
 

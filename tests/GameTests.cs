@@ -185,8 +185,9 @@ public class GameTests : GameTest
         string screen = Run("key Escape");
         Assert.Contains("panelOptions", screen);
         Assert.Contains("(paused)", screen);
-        Run("press sfxButton");
-        Assert.All(Object.FindObjectsOfType(typeof(AudioSource)), a => Assert.True(((AudioSource)a).mute));
+        screen = Run("press sfxButton");
+        Assert.All(Object.FindObjectsOfType(typeof(AudioSource)), a => Assert.True(((AudioSource)a).mute || ((AudioSource)a).gameObject.name == "music"));
+        Assert.Contains("music: on", screen);
         screen = Run("key Escape", "wait 0.5");
         Assert.DoesNotContain("panelOptions", screen);
         Assert.DoesNotContain("(paused)", screen);
