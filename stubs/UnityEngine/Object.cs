@@ -96,7 +96,7 @@ namespace UnityEngine
             if (active == value) return;
             active = value;
             if (value) EngineHost.Wake(this);
-            else EngineHost.StopCoroutinesBelow(this);
+            else EngineHost.StopInactiveCoroutines();
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
