@@ -430,7 +430,7 @@ public class gameController : MonoBehaviour
         {
             if (!invalidBackgrounds.ToList().Exists(y => y == a.ToString()))
             {
-                newTop.Add(colorsBottom[a]);
+                newTop.Add(colorsTop[a]);
                 newBot.Add(colorsBottom[a]);
             }
         }

@@ -21,6 +21,10 @@ public class GameTests : GameTest
         Assert.NotEmpty(GameObject.FindGameObjectsWithTag("decoration"));
         Assert.Contains("sky (0.", screen);
         Assert.DoesNotContain("sky (0.00, 0.00, 0.00, 0.00)", screen);
+        gameController game = Find<gameController>("gameController");
+        int pair = game.colorsTop.IndexOf(game.backController.colorUp);
+        Assert.NotEqual(-1, pair);
+        Assert.Equal(game.colorsBottom[pair], game.backController.colorDown);
     }
 
     [Fact]
