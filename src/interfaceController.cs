@@ -74,6 +74,7 @@ public class interfaceController : MonoBehaviour
 
         sfxIcon.color = new Color(1f, 1f, 1f, PlayerPrefs.GetInt("Sound_SFX") == 0 ? .25f : 1f);
         musicIcon.color = new Color(1f, 1f, 1f, PlayerPrefs.GetInt("Sound_Music") == 0 ? .25f : 1f);
+        GameObject.FindGameObjectWithTag("Sound_Music").GetComponent<AudioSource>().mute = PlayerPrefs.GetInt("Sound_Music") == 0;
     }
 
     void Start()

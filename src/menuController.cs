@@ -173,6 +173,7 @@ public class menuController : MonoBehaviour
         Core.InitPlayerPrefs();
         sfxIcon.color = new Color(1, 1, 1, (PlayerPrefs.GetInt("Sound_SFX") == 0) ? 0.25f : 1);
         musicIcon.color = new Color(1, 1, 1, (PlayerPrefs.GetInt("Sound_Music") == 0) ? 0.25f : 1);
+        Camera.main.GetComponent<AudioSource>().mute = PlayerPrefs.GetInt("Sound_Music") == 0;
     }
 
     public void BuySkill(int skill)

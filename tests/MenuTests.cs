@@ -59,6 +59,11 @@ public class MenuTests : GameTest
         screen = Run("press musicButton");
         Assert.Contains("dim: sfxButton\n", screen);
         Assert.Contains("music: on", screen);
+
+        // Turned off, the music stays muted at the next start, in the menu and in the game.
+        Run("press musicButton");
+        Assert.Contains("music: muted", Open());
+        Assert.Contains("music: muted", Run("press play", "wait 0.1"));
     }
 
     [Fact]
