@@ -16,7 +16,8 @@ public static class Core
 
     /// <summary>
     /// Builds the levels once. Floors grow one cell a side per level, from 5 x 5 at level 1 to
-    /// 25 x 25 from level 21; tiles take one touch more every five levels, from 1 up to 5.
+    /// 25 x 25 from level 21; tiles take one touch on level 1, two from level 2 (so level 2's
+    /// repair bot finds worn tiles) and one more every five levels after that, up to 5.
     /// </summary>
     public static void InitializeLevels()
     {
@@ -27,7 +28,7 @@ public static class Core
         for (int n = 1; n <= levelsCount; n++)
         {
             int side = Mathf.Min(25, 4 + n);
-            built.Add(new LevelInfo { x = side, z = side, touches = Mathf.Min(5, 1 + (n - 1) / 5) });
+            built.Add(new LevelInfo { x = side, z = side, touches = Mathf.Min(5, 1 + (n + 3) / 5) });
         }
         levels = built;
     }

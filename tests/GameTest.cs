@@ -61,7 +61,7 @@ public abstract class GameTest : IDisposable
     protected static interfaceController Ui { get { return Find<interfaceController>("interfaceController"); } }
     protected static GameObject Tile(int x, int z) { return Floor.allTiles.First(t => t.transform.position.x == x && t.transform.position.z == z); }
 
-    /// <summary>Drops a fire bomb on the cell beside the cube: the one under it broke when the level started.</summary>
+    /// <summary>Drops a fire bomb on the cell beside the cube.</summary>
     protected static void Bomb()
     {
         GameObject bomb = Find<gameController>("gameController").enemies[1].GetComponent<fireController>().bomb;

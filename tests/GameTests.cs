@@ -115,7 +115,7 @@ public class GameTests : GameTest
         Bomb();
         Run("wait 2.7");
         Assert.True(Player.isDead);
-        Assert.Contains(Object.FindObjectsOfType(typeof(explosionRepulsion)), e => ((explosionRepulsion)e).transform.GetChild(0).GetComponent<Rigidbody>().velocity.magnitude > 0);
+        Assert.Contains(Object.FindObjectsOfType(typeof(explosionRepulsion)).Cast<explosionRepulsion>().SelectMany(e => e.transform.Cast<Transform>()), piece => piece.GetComponent<Rigidbody>().velocity.y > 0);
         string screen = Run("wait 2.6");
         Assert.Contains("panelDead", screen);
         Assert.Contains("buttons: retryPayCubes retryPayVideo", screen);

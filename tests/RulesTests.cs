@@ -11,6 +11,7 @@ public class RulesTests : GameTest
     {
         Core.InitializeLevels();
         Assert.Equal(new[] { 5, 5, 1 }, new[] { Core.levels[0].x, Core.levels[0].z, Core.levels[0].touches });
+        Assert.Equal(new[] { 6, 6, 2 }, new[] { Core.levels[1].x, Core.levels[1].z, Core.levels[1].touches });
         Assert.Equal(new[] { 25, 25, 5 }, new[] { Core.levels[20].x, Core.levels[20].z, Core.levels[20].touches });
         Assert.True(Core.levels.Count > 100);
         for (int i = 1; i < Core.levels.Count; i++)
