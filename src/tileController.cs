@@ -14,7 +14,7 @@ public class tileController : MonoBehaviour
     public int pointsValue;
     public int myQuality;
 
-    // Worn: two or more shades below full, the same rule the repair bot uses before it heals.
+    // Worn: one or more shades below full, the same rule the repair bot uses before it heals.
     public bool needHeal
     {
         get { return myQuality + 1 < pointsValue; }
