@@ -180,17 +180,18 @@ public class floorEngine : MonoBehaviour {
 		// stays positive.
 		while (totalTilesMap > 0 && maxLoops > 0) {
 			for (int i = 0; i < drawPos; i++) {
-				Vector3 newPos = new Vector3 (i * cubeScale, floorY, txPos*cubeScale);
+				Vector3 newPos = new Vector3 (i, floorY, txPos);
 				if (direction == "horizontal") {
-					newPos = new Vector3 (tzPos*cubeScale, floorY, i*cubeScale);
+					newPos = new Vector3 (tzPos, floorY, i);
+				}
+				if (tilesPositions.Exists (tp => tp.x == newPos.x && tp.z == newPos.z)) {
+					continue;
 				}
 				GiftGeneration(newPos);
-				if (!tilesPositions.Exists (tp => tp.x == newPos.x && tp.z == newPos.z)) {
-					tilesPositions.Add (new TilePos () {
-						x = newPos.x,
-						z = newPos.z
-					});
-				}
+				tilesPositions.Add (new TilePos () {
+					x = newPos.x,
+					z = newPos.z
+				});
 				// here we make cube tile
 				GameObject newTile = Instantiate (tile, newPos, Quaternion.identity);
 				newTile.GetComponent<tileController> ().AssignQuality (lvl.touches-1);

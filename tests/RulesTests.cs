@@ -21,6 +21,20 @@ public class RulesTests : GameTest
     }
 
     [Fact]
+    public void HolesAreMadeUpByTilesBeyondTheEdgeOnWholeCellsOfTheirOwn()
+    {
+        Open(("MAXLVL", 12), ("TUTO1DONE", 1));
+        Run("press play");
+        Floor.cubeScale = 0.5f;
+        Run("wait 2.2");
+        var cells = Floor.allTiles.Select(t => (t.transform.position.x, t.transform.position.z)).ToList();
+        Assert.Contains(cells, c => c.x >= Floor.cubesWidth || c.z >= Floor.cubesHeight);
+        Assert.All(cells, c => Assert.True(c.x == (int)c.x && c.z == (int)c.z, "tile at " + c));
+        Assert.Equal(cells.Count, cells.Distinct().Count());
+        Assert.Equal(Floor.cubesWidth * Floor.cubesHeight, cells.Count);
+    }
+
+    [Fact]
     public void LevelCompletesAtTenPercentLeftAndMaxRisesOnlyFromTheTopLevel()
     {
         Play(1, ("MAXLVL", 1), ("ADSCOUNT", 1));
