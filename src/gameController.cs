@@ -139,9 +139,9 @@ public class gameController : MonoBehaviour
         // clear them before new cubes appear.
         yield return new WaitForSeconds(GameObject.FindGameObjectsWithTag("itemsForPlayer").Length!=0? 4.5f : 1);
         int minZ = -100;
-        int maxZ = Core.levels[PlayerPrefs.GetInt("LVL")].z + 100;
+        int maxZ = Core.levels[PlayerPrefs.GetInt("LVL")-1].z + 100;
         int minX = -150;
-        int maxX = Core.levels[PlayerPrefs.GetInt("LVL")].z + 50;
+        int maxX = Core.levels[PlayerPrefs.GetInt("LVL")-1].z + 50;
         int minY = -40;
         int maxY = -120;
 

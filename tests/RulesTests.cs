@@ -35,6 +35,14 @@ public class RulesTests : GameTest
     }
 
     [Fact]
+    public void TheLastLevelGetsItsBackgroundCubes()
+    {
+        Core.InitializeLevels();
+        Play(Core.levels.Count);
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("decoration"));
+    }
+
+    [Fact]
     public void LevelCompletesAtTenPercentLeftAndMaxRisesOnlyFromTheTopLevel()
     {
         Play(1, ("MAXLVL", 1), ("ADSCOUNT", 1));
