@@ -266,7 +266,7 @@ public class gameController : MonoBehaviour
 
     IEnumerator ReduceSize(GameObject obj)
     {
-        while (obj.transform.localScale.x > 0.05f) {
+        while (obj != null && obj.transform.localScale.x > 0.05f) {
             obj.transform.localScale = obj.transform.localScale * 0.98f;
            yield return null;
         }
