@@ -264,8 +264,8 @@ public class playerController : MonoBehaviour
         // If has portal tile, teleport!
         if (allTiles.Exists(t => t.x == evaluatePos.x && t.z == evaluatePos.z && t.teleportTile))
         {
-            // The teleport starts while the roll onto the portal is still running.
-            StartCoroutine(Teleport(0.5f, allTiles));
+            // The teleport runs alongside the roll onto the portal and lasts as long as it.
+            StartCoroutine(Teleport(moveSpeed, allTiles));
         }
 
         if (!hasTile)

@@ -30,14 +30,14 @@ public class GameTests : GameTest
     [Fact]
     public void J11_JoystickRollsOneTileUnlessOffTheFloorOrIntoAHoleAndTeleportsFar()
     {
-        Play(12);
+        Play(12, ("PLAYER_SKIN", 1));
         Assert.Contains("cube at 0,1", Roll(1, 0));
         Assert.Contains("cube at 0,1", Roll(0, 1));
         Floor.tilesPositions.RemoveAll(t => t.x == 0 && t.z == 2);
         Assert.Contains("cube at 0,1", Roll(1, 0));
         Floor.tilesPositions.First(t => t.x == 1 && t.z == 1).teleportTile = true;
-        Roll(0, -1);
-        Run("wait 1");
+        // The Flash skin's shorter roll ends with the teleport, held stick or not.
+        Run("stick 0 -1", "wait 0.44");
         Vector3 p = Player.transform.position;
         Assert.True(p.x > 11 || p.z > 11, "teleported to " + p);
     }
