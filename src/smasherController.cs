@@ -95,9 +95,7 @@ public class smasherController : MonoBehaviour
             int attempts = 0;
             Vector3 target = new Vector3();
             while (!choosedPos && attempts < 500) {
-                // The range 0..4 includes 4, which matches no branch and retries with the previous
-                // target; that still counts toward the 500 attempts.
-                int rand = Random.Range(0, 5);
+                int rand = Random.Range(0, 4);
                 if (rand == 0) {
                     target = new Vector3(this.transform.position.x, maxHeight, this.transform.position.z - this.transform.localScale.z);
                 }
@@ -119,7 +117,7 @@ public class smasherController : MonoBehaviour
             }
             
             // With no valid move after 500 tries the crusher removes itself.
-            if (attempts < 500) {
+            if (choosedPos) {
 
                 Vector3 elevate = new Vector3(this.transform.position.x, maxHeight, this.transform.position.z);
 
