@@ -38,8 +38,8 @@ public class eyeController : MonoBehaviour
 
         originalPos = this.transform.position;
         player = GameObject.FindGameObjectWithTag("Player");
-        // With no projectile this enemy only moves; CheckVisibility still restarts PeriodicShot,
-        // which would then fail on Instantiate.
+        // With no projectile this enemy only moves; CheckVisibility restarts PeriodicShot only
+        // with one.
         if(projectile != null)
         {
             // shot
@@ -78,7 +78,8 @@ public class eyeController : MonoBehaviour
                 this.isVisible = true;
                 this.gameObject.SetActive(true);
                 // Re-started after reactivation because SetActive(false) killed the earlier loop.
-                StartCoroutine (PeriodicShot());
+                if(projectile != null)
+                    StartCoroutine (PeriodicShot());
             }        
         }
     }

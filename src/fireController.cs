@@ -43,8 +43,8 @@ public class fireController : MonoBehaviour
         originalPos = this.transform.position;
         originalHeight = this.transform.position.y;
         player = GameObject.FindGameObjectWithTag("Player");
-        // Bombing runs only with a prefab and a positive count; CheckVisibility restarts the loop
-        // regardless.
+        // Bombing runs only with a prefab and a positive count, here and when CheckVisibility
+        // restarts the loop.
         if(bomb != null && bombsQty > 0)
         {
             // shot
@@ -81,7 +81,8 @@ public class fireController : MonoBehaviour
                 this.isVisible = true;
                 this.gameObject.SetActive(true);
                 // Re-started because deactivation ended the previous loop.
-                StartCoroutine (PeriodicShot());
+                if(bomb != null && bombsQty > 0)
+                    StartCoroutine (PeriodicShot());
             }        
         }
     }

@@ -75,7 +75,8 @@ public class iceController : MonoBehaviour
                 // restart movement
                 this.isVisible = true;
                 this.gameObject.SetActive(true);
-                StartCoroutine (PeriodicShot());
+                if(explosionEffect != null && adviceEffect != null)
+                    StartCoroutine (PeriodicShot());
             }        
         }
     }

@@ -72,7 +72,8 @@ public class protonController : MonoBehaviour
                 gameObject.SetActive(true);
                 // The previous PeriodicShot ended with yield break when hidden, so a fresh one is
                 // started on reappearing.
-                StartCoroutine(PeriodicShot());
+                if (projectile != null)
+                    StartCoroutine(PeriodicShot());
             }
         }
     }
