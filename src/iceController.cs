@@ -112,6 +112,9 @@ public class iceController : MonoBehaviour
             // Fixed just above the floor so the warning marker and blast sit on the tiles.
             Vector3 shotPos = new Vector3(originalPos.x+randomShotX, -0.479f, originalPos.z+randomShotZ);
             GameObject advice = Instantiate(adviceEffect, shotPos, adviceEffect.transform.rotation);
+            // The marker lingers 0.35s past the blast, overlapping it so no frame is empty. Its end
+            // is set here, so it also goes when this enemy is hidden or removed before the blast.
+            Destroy (advice.gameObject, 2.1f + 0.9f + 0.35f);
             // Warning phase: 2.1s silent, the sound, then 0.9s more, so the blast lands 3s after
             // the marker.
             yield return new WaitForSeconds (2.1f);
@@ -120,8 +123,6 @@ public class iceController : MonoBehaviour
                 advice.GetComponent<AudioSource>().Play();
             }
             yield return new WaitForSeconds (0.9f);
-            // The marker lingers 0.35s, overlapping the blast so no frame is empty.
-            Destroy (advice.gameObject, 0.35f); 
             Instantiate(explosionEffect, shotPos, explosionEffect.transform.rotation);
         }
     }

@@ -140,6 +140,19 @@ public class RulesTests : GameTest
     }
 
     [Fact]
+    public void IceMarkerGoesAwayWhenTheCubeLeavesRangeDuringTheWarning()
+    {
+        Play(6);
+        bool Marked() { return UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Any(t => ((Transform)t).gameObject.name == "iceMarker(Clone)"); }
+        for (int i = 0; i < 100 && !Marked(); i++)
+            Run("wait 0.1");
+        Assert.True(Marked());
+        Player.transform.position = new Vector3(40, Player.transform.position.y, 40);
+        Run("wait 4");
+        Assert.False(Marked());
+    }
+
+    [Fact]
     public void SuperSkinsSpareLifeRaisesTheShieldOnceThenAHitKills()
     {
         Play(3);
