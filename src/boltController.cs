@@ -141,10 +141,9 @@ public class boltController : MonoBehaviour
 	{
 		moving = true;
         
-        // Integer division before the float cast gives whole-unit offsets: 10 * 10 = 100, a range
-        // of -100..99, then /10, so -10..9.
-        float randomPosX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
-        float randomPosZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
+        // Offsets in tenths: 10 * 10 = 100, a range of -100..99, then /10, so -10..9.9.
+        float randomPosX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
+        float randomPosZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
         // x and z are clamped between -1 and limit; y keeps the current height so movement stays
         // level.
         destination = new Vector3(Mathf.Min(limitX,Mathf.Max(-1,originalPos.x+randomPosX)), this.transform.position.y, Mathf.Min(limitZ, Mathf.Max(-1,originalPos.z+randomPosZ)));

@@ -137,10 +137,9 @@ public class eyeController : MonoBehaviour
             referencePos = originalPos;
         }
 
-        // Whole-unit offsets in -patrolArea..patrolArea-1 because the int division drops the
-        // fraction.
-        float randomPosX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
-        float randomPosZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
+        // Offsets in tenths, from -patrolArea up to patrolArea-0.1.
+        float randomPosX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
+        float randomPosZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
         // The destination is clamped to -1..limit on x and z so it stays over the floor.
         destination = new Vector3(Mathf.Min(limitX,Mathf.Max(-1, referencePos.x+randomPosX)), this.transform.position.y, Mathf.Min(limitZ, Mathf.Max(-1,referencePos.z+randomPosZ)));
         

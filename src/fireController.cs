@@ -128,9 +128,9 @@ public class fireController : MonoBehaviour
 	{
 		moving = true;
         
-        // Offsets are whole units in -patrolArea..patrolArea-1 after the int division.
-        float randomPosX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
-        float randomPosZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
+        // Offsets in tenths, from -patrolArea up to patrolArea-0.1.
+        float randomPosX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
+        float randomPosZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
 
         // Clamped on x and z to -1..limit; height is kept at the current y.
         destination = new Vector3(Mathf.Min(limitX,Mathf.Max(-1,originalPos.x+randomPosX)), this.transform.position.y, Mathf.Min(limitZ, Mathf.Max(-1,originalPos.z+randomPosZ)));

@@ -107,8 +107,8 @@ public class iceController : MonoBehaviour
             // periodicity
             yield return new WaitForSeconds (shotPeriodicity);
             // Shot advice
-            float randomShotX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
-            float randomShotZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
+            float randomShotX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
+            float randomShotZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
             // Fixed just above the floor so the warning marker and blast sit on the tiles.
             Vector3 shotPos = new Vector3(originalPos.x+randomShotX, -0.479f, originalPos.z+randomShotZ);
             GameObject advice = Instantiate(adviceEffect, shotPos, adviceEffect.transform.rotation);
@@ -131,8 +131,8 @@ public class iceController : MonoBehaviour
 	{
 		moving = true;
         
-        float randomPosX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
-        float randomPosZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10;
+        float randomPosX = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
+        float randomPosZ = (Random.Range((int)(patrolArea*10)*-1, (int)(patrolArea*10)))/10f;
         // Clamped on x and z between -1 and one unit past the last tile.
         destination = new Vector3(Mathf.Min(limitX,Mathf.Max(-1,originalPos.x+randomPosX)), this.transform.position.y, Mathf.Min(limitZ, Mathf.Max(-1,originalPos.z+randomPosZ)));
         

@@ -131,10 +131,9 @@ public class protonController : MonoBehaviour
     IEnumerator MoveToRandomPos()
     {
         moving = true;
-        // Integer division by 10 drops the tenths, so offsets are whole units: patrolArea 10 gives
-        // Random.Range(-100, 100) / 10, between -10 and 9.
-        float offsetX = Random.Range((int) (patrolArea * 10) * -1, (int) (patrolArea * 10)) / 10;
-        float offsetZ = Random.Range((int) (patrolArea * 10) * -1, (int) (patrolArea * 10)) / 10;
+        // Offsets in tenths: patrolArea 10 gives Random.Range(-100, 100) / 10, between -10 and 9.9.
+        float offsetX = Random.Range((int) (patrolArea * 10) * -1, (int) (patrolArea * 10)) / 10f;
+        float offsetZ = Random.Range((int) (patrolArea * 10) * -1, (int) (patrolArea * 10)) / 10f;
         destination = new Vector3(
             Mathf.Min(limitX, Mathf.Max(-1f, originalPos.x + offsetX)),
             transform.position.y,
