@@ -27,12 +27,11 @@ public class protonController : MonoBehaviour
 
     void Start()
     {
-        // Timelapse skin slows the turret: 25% longer between shots, 25% slower movement and
-        // projectiles.
+        // Timelapse skin slows the turret: 25% longer between shots and 25% slower movement; each
+        // projectile slows itself by 25% too.
         if (Core.MySkin() == SkinsNames.Timelapse) {
             shotPeriodicity *= 1.25f;
             moveSpeed *= 0.75f;
-            projectileSpeed *= 0.75f;
         }  
         originalPos = this.transform.position;
         originalHeight = transform.position.y;
