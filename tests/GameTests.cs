@@ -2,11 +2,11 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The main scene's jobs, J10 to J24.</summary>
+/// <summary>The main scene's jobs.</summary>
 public class GameTests : GameTest
 {
     [Fact]
-    public void J10_LevelStartBuildsTheFloorEnemiesAndScenery()
+    public void LevelStartBuildsTheFloorEnemiesAndScenery()
     {
         Open(("MAXLVL", 3), ("TUTO4DONE", 1));
         string screen = Run("press play", "wait 1.6");
@@ -28,7 +28,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J11_JoystickRollsOneTileUnlessOffTheFloorOrIntoAHoleAndTeleportsFar()
+    public void JoystickRollsOneTileUnlessOffTheFloorOrIntoAHoleAndTeleportsFar()
     {
         Play(12, ("PLAYER_SKIN", 1));
         Assert.Contains("cube at 0,1", Roll(1, 0));
@@ -43,7 +43,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J12_RollsWearTilesDownUntilTheyBreakAndLeaveTheFloor()
+    public void RollsWearTilesDownUntilTheyBreakAndLeaveTheFloor()
     {
         Play(6);
         GameObject tile = Tile(0, 1);
@@ -60,7 +60,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J13_PointCubesReachThePlayerAndAComboPaysABonus()
+    public void PointCubesReachThePlayerAndAComboPaysABonus()
     {
         Play(1);
         Run("wait 1");
@@ -75,7 +75,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J14_GiftsGrantTwoRandomSkills()
+    public void GiftsGrantTwoRandomSkills()
     {
         Open(("TUTO1DONE", 1));
         Run("press play");
@@ -88,7 +88,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J15_SkillsSpendAChargeAndActWithTheirTimers()
+    public void SkillsSpendAChargeAndActWithTheirTimers()
     {
         Play(3, ("SKILL1", 1), ("SKILL2", 1), ("SKILL3", 1), ("SKILL4", 1), ("PLAYER_SKIN", 1));
         Assert.Contains("timer fill 1.00", Run("press skill1"));
@@ -109,7 +109,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J16_AHazardKillsTheCubeAndTheDeadPanelOffersARetry()
+    public void AHazardKillsTheCubeAndTheDeadPanelOffersARetry()
     {
         Play(3, ("PLAYER_SKIN", 1));
         Bomb();
@@ -122,7 +122,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J17_PayingPointsBringsTheCubeBackShieldedOnceOnly()
+    public void PayingPointsBringsTheCubeBackShieldedOnceOnly()
     {
         Play(3, ("PLAYER_SKIN", 1), ("POINTS", 200));
         Bomb();
@@ -140,7 +140,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J18_RepairBotHealsAWornTileAndDiesWhenThePlayerOrABlastTouchesIt()
+    public void RepairBotHealsAWornTileAndDiesWhenThePlayerOrABlastTouchesIt()
     {
         Play(6, ("SKILL4", 1));
         tileController tile = Tile(3, 3).GetComponent<tileController>();
@@ -169,7 +169,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J19_NextRepeatAndHomeAfterACompletedLevel()
+    public void NextRepeatAndHomeAfterACompletedLevel()
     {
         Play(1);
         Assert.Contains("panelCompleted", Complete());
@@ -183,7 +183,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J20_PauseStopsTimeAndTheOptionsToggleSound()
+    public void PauseStopsTimeAndTheOptionsToggleSound()
     {
         Play(1);
         string screen = Run("key Escape");
@@ -199,7 +199,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J21_TutorialsPauseUntilDismissed()
+    public void TutorialsPauseUntilDismissed()
     {
         Open(("MAXLVL", 1));
         string screen = Run("press play", "wait 1");
@@ -213,7 +213,7 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J22_CameraFollowsAndZoomsWithin40And70()
+    public void CameraFollowsAndZoomsWithin40And70()
     {
         Play(1);
         Assert.Contains("camera fov 70.0", Run("scroll 1"));
@@ -226,14 +226,14 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void J23_FpsReadout()
+    public void FpsReadout()
     {
         Play(1);
         Assert.Matches("fps: (49|50|51)\n", Run("wait 1"));
     }
 
     [Fact]
-    public void J24_ChangeColorSkyCyclesTheSkyColours()
+    public void ChangeColorSkyCyclesTheSkyColours()
     {
         Play(1);
         gameController game = Find<gameController>("gameController");

@@ -5,11 +5,11 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The menu scene's jobs, J1 to J9.</summary>
+/// <summary>The menu scene's jobs.</summary>
 public class MenuTests : GameTest
 {
     [Fact]
-    public void J1_MenuOpensWithDefaultsForUnsetKeysOnly()
+    public void MenuOpensWithDefaultsForUnsetKeysOnly()
     {
         string screen = Open(("MAXLVL", 4), ("PLAYER_SKIN", 3), ("POINTS", 42));
         Assert.Contains("levelText: Level 4", screen);
@@ -24,7 +24,7 @@ public class MenuTests : GameTest
     static int Level(string screen) { return int.Parse(Regex.Match(screen, @"levelText: Level (\d+)").Groups[1].Value); }
 
     [Fact]
-    public void J2_HoldingAnArrowStepsFasterTheLongerItIsHeldWithinOneToMax()
+    public void HoldingAnArrowStepsFasterTheLongerItIsHeldWithinOneToMax()
     {
         Open(("MAXLVL", 100));
         Assert.Equal(99, Level(Run("wait 0.5", "hold prevLevel 0.1")));
@@ -38,7 +38,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J3_PlaySavesTheChosenLevelAndLoadsMain()
+    public void PlaySavesTheChosenLevelAndLoadsMain()
     {
         Open(("MAXLVL", 3), ("TUTO2DONE", 1));
         Run("wait 0.5", "hold prevLevel 0.1");
@@ -49,7 +49,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J4_SoundTogglesDimTheirIconsAndMuteTheMusic()
+    public void SoundTogglesDimTheirIconsAndMuteTheMusic()
     {
         Open();
         string screen = Run("press sfxButton", "press musicButton");
@@ -67,7 +67,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J5_ShopSpendsSkillPriceAndIgnoresBuyingWithTooFewPoints()
+    public void ShopSpendsSkillPriceAndIgnoresBuyingWithTooFewPoints()
     {
         Open(("POINTS", 120));
         string screen = Run("press shop", "press buySkill2", "press buySkill2", "press buySkill2");
@@ -77,7 +77,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J6_SkinIsBoughtWhenPointsSufficeThenEquipped()
+    public void SkinIsBoughtWhenPointsSufficeThenEquipped()
     {
         Open(("POINTS", 400));
         string screen = Run("press skins", "press skin1");
@@ -99,7 +99,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J7_RewardedVideoPaysPointsAndUsesADailyView()
+    public void RewardedVideoPaysPointsAndUsesADailyView()
     {
         Assert.Contains("panelRewarded", Open());
         AdNetwork.GrantNextReward();
@@ -110,7 +110,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J8_VoteIsAskedOneDayAfterInstallAndFiveStarsOpenTheStore()
+    public void VoteIsAskedOneDayAfterInstallAndFiveStarsOpenTheStore()
     {
         PlayerPrefs.SetString("INSTALLDATE", DateTime.UtcNow.AddDays(-2).ToString());
         Open();
@@ -128,7 +128,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J9_EscapeTogglesTheExitPanelAndExitQuits()
+    public void EscapeTogglesTheExitPanelAndExitQuits()
     {
         Open();
         Assert.Contains("panelExit", Run("key Escape"));
