@@ -254,7 +254,7 @@ public class floorEngine : MonoBehaviour {
 		// Once the share of tiles left is at or below percentLevelCompleted, the panel is shown
 		// once; with the default of 10 and 200 tiles, that happens at 20 left. If tilesTotal is
 		// zero the division gives NaN or infinity, so the check never passes.
-		if(((float)tilesLeft / (float)tilesTotal) * 100 <=percentLevelCompleted)
+		if(((float)tilesLeft / tilesTotal) * 100 <=percentLevelCompleted)
 		{
 			//done
 			adviceGameFinishedDone = true;

@@ -120,7 +120,7 @@ public class interfaceController : MonoBehaviour
             // Uses Time.time, which stops while timeScale is 0. The retry countdown therefore
             // freezes during pause. With retryDuration 3, one and a half seconds in gives a fill
             // of 0.5.
-            float rprogress = (float)(Time.time - retryStarted) / retryDuration;
+            float rprogress = (Time.time - retryStarted) / retryDuration;
             retryProgress.fillAmount = rprogress;
 
             // The threshold is 0.99 rather than 1, so the switch fires on the frame the bar is

@@ -189,7 +189,7 @@ public class playerController : MonoBehaviour
                 Destroy(point);
             }
 
-            GameObject popup = (GameObject)Instantiate(playerDie, new Vector3(transform.position.x, transform.position.y + 0.1f, transform.position.z), playerDie.transform.rotation);
+            GameObject popup = Instantiate(playerDie, new Vector3(transform.position.x, transform.position.y + 0.1f, transform.position.z), playerDie.transform.rotation);
             popup.GetComponent<Renderer>().material = GetComponent<Renderer>().material;
             for (int i = 0; i < popup.transform.childCount; i++)
             {
@@ -231,7 +231,7 @@ public class playerController : MonoBehaviour
 
     IEnumerator RecoverOriginalSpeed(float delayDuration)
     {
-        GameObject trail = (GameObject)Instantiate(playerTrail, transform.position, playerTrail.transform.rotation);
+        GameObject trail = Instantiate(playerTrail, transform.position, playerTrail.transform.rotation);
         trail.GetComponent<followObject>().objectToFollow = transform;
 
         yield return new WaitForSeconds(delayDuration);

@@ -36,7 +36,7 @@ public class repairerController : MonoBehaviour
         this.allTiles = GameObject.FindGameObjectWithTag("floorEngine").GetComponent<floorEngine>().allTiles;
         // The cast to int truncates toward zero, snapping the start position onto a whole-unit
         // grid before the first goTo.
-        nextPos = new Vector3((float)(int)this.transform.position.x, this.transform.position.y, (float)(int)this.transform.position.z);
+        nextPos = new Vector3((int)this.transform.position.x, this.transform.position.y, (int)this.transform.position.z);
         tileSize = GameObject.FindGameObjectWithTag("floorEngine").GetComponent<floorEngine>().cubeScale;
         StartCoroutine(goTo());
         player = GameObject.FindGameObjectWithTag("Player");
